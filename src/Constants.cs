@@ -2,7 +2,6 @@ using Nez;
 using Nez.Sprites;
 
 using NezBomber.Library;
-using NezBomber.ServerClient;
 
 namespace NezBomber
 {

@@ -352,9 +352,9 @@ namespace NezBomber
                     float _vY = playerDiscretePos.Y * _tileMap.tileHeight + _tileMap.tileHeight * 0.5f;
                     Vector2 _vector = new Vector2(_vX, _vY);
                    
-                    foreach (BombTicker _bomb in NezBomber.bombsTicking)
+                    foreach (BombTicker _bombTicking in NezBomber.bombsTicking)
                     {
-                        if (_bomb.position == _vector)
+                        if (_bombTicking.position == _vector)
                         {
                             _canPlaceBomb = false;
                         }

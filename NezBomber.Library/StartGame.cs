@@ -1,0 +1,9 @@
+using System;
+
+namespace NezBomber.Library
+{
+    [Serializable]
+    public class StartGame
+    {
+    }
+}
