@@ -168,13 +168,13 @@ namespace NezBomber.Tests
         }
 
         /// <summary>
-        /// A free tile next to one of the bricks, out of the reach of any fire from it to the local player.
+        /// A free tile next to one of the bricks, with no wall behind that brick, out of the reach of any fire from it to the local player.
         /// </summary>
         public static (Point bomb, Point brick) bombNextTo(IEnumerable<Point> bricks)
         {
             var player = tileOf(me);
             return bricks.SelectMany(brick => directions.Select(d => (bomb: brick + d, brick)))
-                .First(pair => free(pair.bomb) && pair.bomb.X != player.X && pair.bomb.Y != player.Y);
+                .First(pair => free(pair.bomb) && !NezBomber.walls.Contains(pair.brick + pair.brick - pair.bomb) && pair.bomb.X != player.X && pair.bomb.Y != player.Y);
         }
 
         /// <summary>

@@ -34,7 +34,7 @@ namespace NezBomber.Tests
         }
 
         [Fact]
-        public void aLeftClickWalksThePathAndSendsTheMove_butNotIntoAWall()
+        public void aLeftClickWalksThePathAndSendsTheMove_butNotIntoAWallOrABrick()
         {
             game.settle();
             var start = tileOf(me);
@@ -49,6 +49,7 @@ namespace NezBomber.Tests
 
             var position = local.anim.transform.position;
             game.click(directions.Select(d => target + d).First(NezBomber.walls.Contains));
+            game.click(NezBomber.destructableBricks[0]);
             game.frames(0.5);
             Assert.Equal(position, local.anim.transform.position);
         }
