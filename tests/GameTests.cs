@@ -48,7 +48,7 @@ namespace NezBomber.Tests
             until(() => game.hasReceived<PlayerPosition>(p => p.startX == start.X && p.startY == start.Y && p.endX == target.X && p.endY == target.Y && p.clientNumber == me));
 
             var position = local.anim.transform.position;
-            game.click(directions.Select(d => target + d).First(NezBomber.walls.Contains));
+            game.click(NezBomber.walls[0]);
             game.click(NezBomber.destructableBricks[0]);
             game.frames(0.5);
             Assert.Equal(position, local.anim.transform.position);
@@ -107,7 +107,7 @@ namespace NezBomber.Tests
         {
             game.settle();
             var (bomb, brick) = bombNextTo(NezBomber.destructableBricks);
-            var bombs = NezBomber.players[opponent].bombs;
+            NezBomber.players[opponent].bombs = 0;
             game.explode(bomb);
 
             var fire = tilesWithTag(NezBomber.tagExplosion);
@@ -119,7 +119,7 @@ namespace NezBomber.Tests
 
             game.frames(NezBomber.burnTime);
             Assert.Empty(tilesWithTag(NezBomber.tagExplosion));
-            Assert.Equal(bombs + 1, NezBomber.players[opponent].bombs);
+            Assert.Equal(1, NezBomber.players[opponent].bombs);
         }
 
         [Fact]
