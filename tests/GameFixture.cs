@@ -124,6 +124,16 @@ namespace NezBomber.Tests
             });
         }
 
+        /// <summary>
+        /// Runs frames while the condition holds, a minute of game time at most, and one more for the scene's pending entities.
+        /// </summary>
+        public void runWhile(Func<bool> condition)
+        {
+            for (var i = 0; i < 3600 && condition(); i++)
+                frame();
+            frame();
+        }
+
         public void frames(double seconds)
         {
             for (var i = 0; i < seconds * 60; i++)
@@ -155,9 +165,7 @@ namespace NezBomber.Tests
         public void settle()
         {
             var position = NezBomber.players[me].anim.transform.position;
-            for (var i = 0; i < 3600 && NezBomber.bombsTicking.Count + NezBomber.burningTiles.Count + NezBomber.collectables.Count > 0; i++)
-                frame();
-            frame();
+            runWhile(() => NezBomber.bombsTicking.Count + NezBomber.burningTiles.Count + NezBomber.collectables.Count > 0);
             revive(position);
         }
 
@@ -184,9 +192,7 @@ namespace NezBomber.Tests
         {
             var (bomb, brick) = bombNextTo(NezBomber.collectableList.Select(c => c.position).Where(NezBomber.destructableBricks.Contains).ToList());
             explode(bomb);
-            while (NezBomber.burningTiles.Count > 0)
-                frame();
-            frame();
+            runWhile(() => NezBomber.burningTiles.Count > 0);
             return brick;
         }
 
@@ -197,9 +203,7 @@ namespace NezBomber.Tests
         {
             send(new Bomb(bomb, opponent));
             until(() => NezBomber.bombsTicking.Count > 0);
-            while (NezBomber.bombsTicking.Count > 0)
-                frame();
-            frame();
+            runWhile(() => NezBomber.bombsTicking.Count > 0);
         }
 
         public void Dispose()

@@ -57,12 +57,6 @@ namespace Nez.Tiled
 
     public class TiledTile
     {
-        public readonly int id;
-
-        public TiledTile(int id)
-        {
-            this.id = id;
-        }
     }
 
     public class TiledTileLayer
@@ -83,8 +77,7 @@ namespace Nez.Tiled
         /// </summary>
         public TiledTile getTile(int x, int y)
         {
-            var id = _tiles[y * tiledMap.width + x];
-            return id == 0 ? null : new TiledTile(id);
+            return _tiles[y * tiledMap.width + x] == 0 ? null : new TiledTile();
         }
     }
 
