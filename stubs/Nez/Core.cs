@@ -8,7 +8,6 @@ namespace Nez
     {
         static Scene _scene;
         public static NezContentManager content;
-        GraphicsDeviceManager _graphicsManager;
 
         /// <summary>
         /// Setting a scene makes it the one that is initialized, updated and drawn.
@@ -25,7 +24,7 @@ namespace Nez
 
         public Core(int width, int height, bool isFullScreen, bool enableEntitySystems, string windowTitle, string contentDirectory)
         {
-            _graphicsManager = new GraphicsDeviceManager(this)
+            new GraphicsDeviceManager(this)
             {
                 PreferredBackBufferWidth = width,
                 PreferredBackBufferHeight = height,
