@@ -66,7 +66,7 @@ namespace NezBomber
         public static double bombTime = 4;
         public static double burnTime = 2.5;
 
-        public static BinaryFormatter bfmt = new BinaryFormatter();
+        public static BinaryFormatter bfmt = new BinaryFormatter() { Binder = new MessageBinder() };
 
         public static string serverIP = "127.0.0.1";
         public static int port = 2048;

@@ -1,5 +1,9 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using Microsoft.Xna.Framework;
 using Nez;
 using Nez.Tiled;
@@ -239,6 +243,12 @@ namespace NezBomber.Tests
         {
             var setup = Assert.IsType<ClientSetup>(game.talkAnswer);
             Assert.Equal((1, 2), (setup.clientNumber, setup.maxClients));
+
+            // what Talk and Level1 read from the network builds no type but the messages
+            var other = new MemoryStream();
+            new BinaryFormatter().Serialize(other, new Version(1, 0));
+            other.Position = 0;
+            Assert.Throws<SerializationException>(() => NezBomber.bfmt.Deserialize(other));
         }
 
         private Point opponentSpawn()

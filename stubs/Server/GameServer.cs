@@ -20,7 +20,7 @@ namespace NezBomber.Server
         private readonly StartLocations _startLocations;
         private readonly DrawBricks _drawBricks;
         private readonly List<NetworkStream> _players = new List<NetworkStream>();
-        private readonly BinaryFormatter _bfmt = new BinaryFormatter();
+        private readonly BinaryFormatter _bfmt = new BinaryFormatter() { Binder = new MessageBinder() };
         private int _nextClientNumber = 0;
 
         /// <summary>
