@@ -38,6 +38,7 @@ namespace NezBomber
         private DrawBricks _getBricks = null;
         private Bomb _sendingBomb = null;
         private Thread rxThread;
+        private object _rxLock = new object();
         private StartLocations _startLocations = null;
         private int _playersBomb = 0;
 
@@ -217,50 +218,53 @@ namespace NezBomber
                 if (NezBomber.stream.DataAvailable)
                 {
                     var _recieved = NezBomber.bfmt.Deserialize(NezBomber.stream);
-                    if (_recieved is Bomb)
+                    lock (_rxLock)
                     {
-                        Bomb _recievedBomb = _recieved as Bomb;
-                        NezBomber.bombList.Add(_recievedBomb);
-
-                        float _vX = _recievedBomb.x * _tileMap.tileWidth + _tileMap.tileWidth * 0.5f;
-                        float _vY = _recievedBomb.y * _tileMap.tileHeight + _tileMap.tileHeight * 0.5f;
-
-                        NezBomber.bombsTicking.Add(new BombTicker("bomb" + _bombNumber, NezBomber.bombTime, new Vector2(_vX, _vY)));
-                        var _newBomb = createEntity("bomb" + _bombNumber, new Vector2(_vX, _vY));
-                        _newBomb.tag = NezBomber.tagBomb;
-                        _bomb_Animation = _newBomb.addComponent(new Sprite<BombState>(_bomb_SubTextures[0]));
-                        _bomb_Animation.renderLayer = 0;
-                        LoadBombAnimations load = new LoadBombAnimations(_bomb_Animation, _bomb_SubTextures);
-
-                        _bomb_Animation.play(BombState.Ticking);
-
-                        _bombNumber++;
-                    }
-                    if (_recieved is PlayerPosition)
-                    {
-                        PlayerPosition _recievedPosition = _recieved as PlayerPosition;
-                        NezBomber.moves.Add(_recievedPosition);
-                    }
-                    if (_recieved is RemoveCollectable)
-                    {
-                        var _collected = _recieved as RemoveCollectable;
-                        Point _collectedPoint = new Point(_collected.x, _collected.y);
-                        float _vX = _collectedPoint.X * _tileMap.tileWidth + _tileMap.tileWidth * 0.5f;
-                        float _vY = _collectedPoint.Y * _tileMap.tileHeight + _tileMap.tileHeight * 0.5f;
-                        Vector2 _collectedVector = new Vector2(_vX, _vY);
-
-                        for (var i = 0; i < NezBomber.collectables.Count; i++)
+                        if (_recieved is Bomb)
                         {
-                            if (NezBomber.collectables[i].position == _collectedVector)
-                            {
-                                NezBomber.collectables[i].timer = 0;
-                                break;
-                            }
-                        }
+                            Bomb _recievedBomb = _recieved as Bomb;
+                            NezBomber.bombList.Add(_recievedBomb);
 
-                        NezBomber.players[_collected.clientNumber].bombs = _collected.bombs;
-                        NezBomber.players[_collected.clientNumber].moveSpeed = _collected.moveSpeed;
-                        NezBomber.players[_collected.clientNumber].firePower = _collected.firePower;
+                            float _vX = _recievedBomb.x * _tileMap.tileWidth + _tileMap.tileWidth * 0.5f;
+                            float _vY = _recievedBomb.y * _tileMap.tileHeight + _tileMap.tileHeight * 0.5f;
+
+                            NezBomber.bombsTicking.Add(new BombTicker("bomb" + _bombNumber, NezBomber.bombTime, new Vector2(_vX, _vY)));
+                            var _newBomb = createEntity("bomb" + _bombNumber, new Vector2(_vX, _vY));
+                            _newBomb.tag = NezBomber.tagBomb;
+                            _bomb_Animation = _newBomb.addComponent(new Sprite<BombState>(_bomb_SubTextures[0]));
+                            _bomb_Animation.renderLayer = 0;
+                            LoadBombAnimations load = new LoadBombAnimations(_bomb_Animation, _bomb_SubTextures);
+
+                            _bomb_Animation.play(BombState.Ticking);
+
+                            _bombNumber++;
+                        }
+                        if (_recieved is PlayerPosition)
+                        {
+                            PlayerPosition _recievedPosition = _recieved as PlayerPosition;
+                            NezBomber.moves.Add(_recievedPosition);
+                        }
+                        if (_recieved is RemoveCollectable)
+                        {
+                            var _collected = _recieved as RemoveCollectable;
+                            Point _collectedPoint = new Point(_collected.x, _collected.y);
+                            float _vX = _collectedPoint.X * _tileMap.tileWidth + _tileMap.tileWidth * 0.5f;
+                            float _vY = _collectedPoint.Y * _tileMap.tileHeight + _tileMap.tileHeight * 0.5f;
+                            Vector2 _collectedVector = new Vector2(_vX, _vY);
+
+                            for (var i = 0; i < NezBomber.collectables.Count; i++)
+                            {
+                                if (NezBomber.collectables[i].position == _collectedVector)
+                                {
+                                    NezBomber.collectables[i].timer = 0;
+                                    break;
+                                }
+                            }
+
+                            NezBomber.players[_collected.clientNumber].bombs = _collected.bombs;
+                            NezBomber.players[_collected.clientNumber].moveSpeed = _collected.moveSpeed;
+                            NezBomber.players[_collected.clientNumber].firePower = _collected.firePower;
+                        }
                     }
                 }
             }
@@ -268,149 +272,152 @@ namespace NezBomber
 
         public override void update()
         {
-            if (NezBomber.players[_myNumber].status == Status.Alive)
+            lock (_rxLock)
             {
-                foreach (var fire in NezBomber.burningTiles)
+                if (NezBomber.players[_myNumber].status == Status.Alive)
                 {
-                    Point pos = _tileMap.worldToTilePosition(fire.position);
-                    Point playerPos = _tileMap.worldToTilePosition(NezBomber.players[_myNumber].anim.transform.position);
-                    if (pos == playerPos)
+                    foreach (var fire in NezBomber.burningTiles)
                     {
-                        var instance = _soundEffects[2].CreateInstance();
-                        instance.Volume = instance.Volume - 0.9f;
-                        instance.Play();
-                        NezBomber.players[_myNumber].anim.transform.entity.setPosition(new Vector2(0, 0));
-                        NezBomber.players[_myNumber].anim.transform.entity.setScale(new Vector2(0, 0));
-                        NezBomber.players[_myNumber].status = Status.Dead;
-
-                        var tombstone = createEntity("Tombstone", fire.position);
-                        Sprite tombstoneSprite = new Sprite(_tombstone_Texture);
-                        tombstoneSprite.renderLayer = -3;
-                        tombstone.addComponent(tombstoneSprite);
-                    }
-                }
-
-                for (var i = 0; i < NezBomber.collectables.Count; i++)
-                {
-                    Ticker collected = NezBomber.collectables[i];
-                    Point posA = _tileMap.worldToTilePosition(collected.position);
-                    Point posB = _tileMap.worldToTilePosition(NezBomber.players[_myNumber].anim.transform.position);
-                    if (posA == posB)
-                    {
-                        if (collected is CollectableMoreSpeed && NezBomber.players[_myNumber].moveSpeed < NezBomber.players[_myNumber].maxMoveSpeed)
-                        { NezBomber.players[_myNumber].moveSpeed = NezBomber.players[_myNumber].moveSpeed + 40; }
-
-                        else if (collected is CollectableLessSpeed && NezBomber.players[_myNumber].moveSpeed > 40)
-                        { NezBomber.players[_myNumber].moveSpeed = NezBomber.players[_myNumber].moveSpeed - 40; }
-
-                        else if (collected is CollectableMoreBombs && NezBomber.players[_myNumber].bombs < NezBomber.players[_myNumber].maxBombs)
-                        { NezBomber.players[_myNumber].bombs++; }
-
-                        else if (collected is CollectableLessBombs && NezBomber.players[_myNumber].bombs > 1)
-                        { NezBomber.players[_myNumber].bombs--; }
-
-                        else if (collected is CollectableReset)
+                        Point pos = _tileMap.worldToTilePosition(fire.position);
+                        Point playerPos = _tileMap.worldToTilePosition(NezBomber.players[_myNumber].anim.transform.position);
+                        if (pos == playerPos)
                         {
-                            NezBomber.players[_myNumber].bombs = 1;
-                            NezBomber.players[_myNumber].moveSpeed = 40;
-                            NezBomber.players[_myNumber].firePower = 2;
+                            var instance = _soundEffects[2].CreateInstance();
+                            instance.Volume = instance.Volume - 0.9f;
+                            instance.Play();
+                            NezBomber.players[_myNumber].anim.transform.entity.setPosition(new Vector2(0, 0));
+                            NezBomber.players[_myNumber].anim.transform.entity.setScale(new Vector2(0, 0));
+                            NezBomber.players[_myNumber].status = Status.Dead;
+
+                            var tombstone = createEntity("Tombstone", fire.position);
+                            Sprite tombstoneSprite = new Sprite(_tombstone_Texture);
+                            tombstoneSprite.renderLayer = -3;
+                            tombstone.addComponent(tombstoneSprite);
                         }
+                    }
 
-                        else if (collected is CollectableMoreFire && NezBomber.players[_myNumber].firePower < 5)
-                        { NezBomber.players[_myNumber].firePower++; }
-
-                        else if (collected is CollectableLessFire && NezBomber.players[_myNumber].firePower > 1)
-                        { NezBomber.players[_myNumber].firePower--; }
-
-                        foreach (var en in entities.entitiesWithTag(NezBomber.tagCollectable))
+                    for (var i = 0; i < NezBomber.collectables.Count; i++)
+                    {
+                        Ticker collected = NezBomber.collectables[i];
+                        Point posA = _tileMap.worldToTilePosition(collected.position);
+                        Point posB = _tileMap.worldToTilePosition(NezBomber.players[_myNumber].anim.transform.position);
+                        if (posA == posB)
                         {
-                            if (en.name == collected.name)
+                            if (collected is CollectableMoreSpeed && NezBomber.players[_myNumber].moveSpeed < NezBomber.players[_myNumber].maxMoveSpeed)
+                            { NezBomber.players[_myNumber].moveSpeed = NezBomber.players[_myNumber].moveSpeed + 40; }
+
+                            else if (collected is CollectableLessSpeed && NezBomber.players[_myNumber].moveSpeed > 40)
+                            { NezBomber.players[_myNumber].moveSpeed = NezBomber.players[_myNumber].moveSpeed - 40; }
+
+                            else if (collected is CollectableMoreBombs && NezBomber.players[_myNumber].bombs < NezBomber.players[_myNumber].maxBombs)
+                            { NezBomber.players[_myNumber].bombs++; }
+
+                            else if (collected is CollectableLessBombs && NezBomber.players[_myNumber].bombs > 1)
+                            { NezBomber.players[_myNumber].bombs--; }
+
+                            else if (collected is CollectableReset)
                             {
-                                en.destroy();
-                                NezBomber.collectables.Remove(collected);
+                                NezBomber.players[_myNumber].bombs = 1;
+                                NezBomber.players[_myNumber].moveSpeed = 40;
+                                NezBomber.players[_myNumber].firePower = 2;
+                            }
+
+                            else if (collected is CollectableMoreFire && NezBomber.players[_myNumber].firePower < 5)
+                            { NezBomber.players[_myNumber].firePower++; }
+
+                            else if (collected is CollectableLessFire && NezBomber.players[_myNumber].firePower > 1)
+                            { NezBomber.players[_myNumber].firePower--; }
+
+                            foreach (var en in entities.entitiesWithTag(NezBomber.tagCollectable))
+                            {
+                                if (en.name == collected.name)
+                                {
+                                    en.destroy();
+                                    NezBomber.collectables.Remove(collected);
+                                }
+                            }
+
+                            var instance = _soundEffects[0].CreateInstance();
+                            instance.Volume = instance.Volume - 0.8f;
+                            instance.Play();
+
+                            RemoveCollectable remCol = new RemoveCollectable(posA, NezBomber.clientSetup.clientNumber, NezBomber.players[_myNumber].bombs, NezBomber.players[_myNumber].moveSpeed, NezBomber.players[_myNumber].firePower);
+                            NezBomber.bfmt.Serialize(NezBomber.stream, remCol);
+
+                            break;
+                        }
+                    }
+
+
+                    if (Input.rightMouseButtonPressed)
+                    {
+                        bool _canPlaceBomb = true;
+                        Point playerDiscretePos = _tileMap.worldToTilePosition(NezBomber.players[_myNumber].anim.transform.position);
+                        Console.WriteLine(playerDiscretePos);
+                        float _vX = playerDiscretePos.X * _tileMap.tileWidth + _tileMap.tileWidth * 0.5f;
+                        float _vY = playerDiscretePos.Y * _tileMap.tileHeight + _tileMap.tileHeight * 0.5f;
+                        Vector2 _vector = new Vector2(_vX, _vY);
+                   
+                        foreach (BombTicker _bombTicking in NezBomber.bombsTicking)
+                        {
+                            if (_bombTicking.position == _vector)
+                            {
+                                _canPlaceBomb = false;
                             }
                         }
+                        if (_canPlaceBomb)
+                        {
+                            if (NezBomber.players[_myNumber].bombs != 0)
+                            {
+                                NezBomber.players[_myNumber].bombs--;
 
-                        var instance = _soundEffects[0].CreateInstance();
-                        instance.Volume = instance.Volume - 0.8f;
-                        instance.Play();
+                                var _newBomb = createEntity("bomb" + _bombNumber, _vector);
+                                _sendingBomb = new Bomb(playerDiscretePos, NezBomber.clientSetup.clientNumber);
+                                NezBomber.bfmt.Serialize(NezBomber.stream, _sendingBomb);
 
-                        RemoveCollectable remCol = new RemoveCollectable(posA, NezBomber.clientSetup.clientNumber, NezBomber.players[_myNumber].bombs, NezBomber.players[_myNumber].moveSpeed, NezBomber.players[_myNumber].firePower);
-                        NezBomber.bfmt.Serialize(NezBomber.stream, remCol);
+                                playerDiscretePos = new Point(_sendingBomb.x, _sendingBomb.y);
+                                NezBomber.bombList.Add(new Bomb(playerDiscretePos, NezBomber.clientSetup.clientNumber));
 
-                        break;
+                                _newBomb.tag = NezBomber.tagBomb;
+
+                                var _bombTicker = new BombTicker("bomb" + _bombNumber, NezBomber.bombTime, _vector);
+                                _bombNumber++;
+                                NezBomber.bombsTicking.Add(_bombTicker);
+
+                                _bomb_Animation = _newBomb.addComponent(new Sprite<BombState>(_bomb_SubTextures[0]));
+                                _bomb_Animation.renderLayer = 0;
+                                LoadBombAnimations load = new LoadBombAnimations(_bomb_Animation, _bomb_SubTextures);
+
+                                _bomb_Animation.play(BombState.Ticking);
+                            }
+                        }
                     }
                 }
 
-
-                if (Input.rightMouseButtonPressed)
+                Entity _bomb = checkTimers(NezBomber.bombsTicking, entities.entitiesWithTag(NezBomber.tagBomb));
+                while (_bomb != null)
                 {
-                    bool _canPlaceBomb = true;
-                    Point playerDiscretePos = _tileMap.worldToTilePosition(NezBomber.players[_myNumber].anim.transform.position);
-                    Console.WriteLine(playerDiscretePos);
-                    float _vX = playerDiscretePos.X * _tileMap.tileWidth + _tileMap.tileWidth * 0.5f;
-                    float _vY = playerDiscretePos.Y * _tileMap.tileHeight + _tileMap.tileHeight * 0.5f;
-                    Vector2 _vector = new Vector2(_vX, _vY);
-                   
-                    foreach (BombTicker _bombTicking in NezBomber.bombsTicking)
-                    {
-                        if (_bombTicking.position == _vector)
-                        {
-                            _canPlaceBomb = false;
-                        }
-                    }
-                    if (_canPlaceBomb)
-                    {
-                        if (NezBomber.players[_myNumber].bombs != 0)
-                        {
-                            NezBomber.players[_myNumber].bombs--;
-
-                            var _newBomb = createEntity("bomb" + _bombNumber, _vector);
-                            _sendingBomb = new Bomb(playerDiscretePos, NezBomber.clientSetup.clientNumber);
-                            NezBomber.bfmt.Serialize(NezBomber.stream, _sendingBomb);
-
-                            playerDiscretePos = new Point(_sendingBomb.x, _sendingBomb.y);
-                            NezBomber.bombList.Add(new Bomb(playerDiscretePos, NezBomber.clientSetup.clientNumber));
-
-                            _newBomb.tag = NezBomber.tagBomb;
-
-                            var _bombTicker = new BombTicker("bomb" + _bombNumber, NezBomber.bombTime, _vector);
-                            _bombNumber++;
-                            NezBomber.bombsTicking.Add(_bombTicker);
-
-                            _bomb_Animation = _newBomb.addComponent(new Sprite<BombState>(_bomb_SubTextures[0]));
-                            _bomb_Animation.renderLayer = 0;
-                            LoadBombAnimations load = new LoadBombAnimations(_bomb_Animation, _bomb_SubTextures);
-
-                            _bomb_Animation.play(BombState.Ticking);
-                        }
-                    }
+                    bombExplode(_bomb);
+                    _bomb = checkTimers(NezBomber.bombsTicking, entities.entitiesWithTag(NezBomber.tagBomb));
                 }
-            }
 
-            Entity _bomb = checkTimers(NezBomber.bombsTicking, entities.entitiesWithTag(NezBomber.tagBomb));
-            while (_bomb != null)
-            {
-                bombExplode(_bomb);
-                _bomb = checkTimers(NezBomber.bombsTicking, entities.entitiesWithTag(NezBomber.tagBomb));
-            }
+                Entity _burnedTile = checkTimers(NezBomber.burningTiles, entities.entitiesWithTag(NezBomber.tagExplosion));
+                while (_burnedTile != null)
+                {
+                    _burnedTile.destroy();
+                    _burnedTile = checkTimers(NezBomber.burningTiles, entities.entitiesWithTag(NezBomber.tagExplosion));
+                }
 
-            Entity _burnedTile = checkTimers(NezBomber.burningTiles, entities.entitiesWithTag(NezBomber.tagExplosion));
-            while (_burnedTile != null)
-            {
-                _burnedTile.destroy();
-                _burnedTile = checkTimers(NezBomber.burningTiles, entities.entitiesWithTag(NezBomber.tagExplosion));
-            }
-
-            Entity _collectedTile = checkTimers(NezBomber.collectables, entities.entitiesWithTag(NezBomber.tagCollectable));
+                Entity _collectedTile = checkTimers(NezBomber.collectables, entities.entitiesWithTag(NezBomber.tagCollectable));
                         
-            if (_collectedTile != null)
-            {
-                _collectedTile.destroy();
-                _collectedTile = null;
-            }
+                if (_collectedTile != null)
+                {
+                    _collectedTile.destroy();
+                    _collectedTile = null;
+                }
 
-            base.update();
+                base.update();
+            }
         }
 
         internal static Entity checkTimers(List<Ticker> _timers, List<Entity> _entities)
