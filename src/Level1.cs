@@ -424,7 +424,10 @@ namespace NezBomber
         {
             for (var i = 0; i < _timers.Count; i++)
             {
-                _timers[i].timer -= Time.deltaTime;
+                //  once a frame, however often the frame looks for expired timers
+                if (_timers[i].frame != Time.frameCount)
+                    _timers[i].timer -= Time.deltaTime;
+                _timers[i].frame = Time.frameCount;
 
                 if (_timers[i].timer <= 0)
                 {

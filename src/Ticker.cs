@@ -7,6 +7,7 @@ namespace NezBomber
         private double _timer;
         private Vector2 _position;
         private string _name;
+        private uint _frame;
 
         public double timer
         {
@@ -39,6 +40,17 @@ namespace NezBomber
             set
             {
                 _name = value;
+            }
+        }
+        public uint frame
+        {
+            get
+            {
+                return _frame;
+            }
+            set
+            {
+                _frame = value;
             }
         }
         public Ticker(string _name, double _timer, Vector2 _position)

@@ -120,6 +120,7 @@ namespace NezBomber.Tests
             {
                 Input.update(mouse);
                 Time.deltaTime = 1 / 60f;
+                Time.frameCount++;
                 Core.scene.update();
             });
         }

@@ -31,6 +31,7 @@ namespace NezBomber.Tests
             var timers = new List<Ticker> { running, expired };
             var entities = new List<Entity> { new Entity("FireTile1", null), new Entity("FireTile2", null) };
             Time.deltaTime = 1 / 60f;
+            Time.frameCount++;
 
             Assert.Same(entities[1], Level1.checkTimers(timers, entities));
             Assert.Equal(new[] { running }, timers);

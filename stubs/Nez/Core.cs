@@ -45,6 +45,7 @@ namespace Nez
         {
             base.Update(gameTime);
             Time.deltaTime = (float)gameTime.ElapsedGameTime.TotalSeconds;
+            Time.frameCount++;
             Scene.updateResolution(GraphicsDevice.PresentationParameters.BackBufferWidth, GraphicsDevice.PresentationParameters.BackBufferHeight);
             Input.update(Mouse.GetState());
             _scene?.update();
@@ -66,6 +67,11 @@ namespace Nez
         /// Seconds since the last frame.
         /// </summary>
         public static float deltaTime;
+
+        /// <summary>
+        /// Frames updated so far.
+        /// </summary>
+        public static uint frameCount;
     }
 
     public static class Input
