@@ -60,11 +60,11 @@ namespace NezBomber
         {
             if (NezBomber.moves.Count > 0)
             {
-                Library.PlayerPosition temp = NezBomber.moves[0];
+                Library.PlayerPosition move = NezBomber.moves[0];
                 NezBomber.moves.RemoveAt(0);
-                this._start = new Point(temp.startX, temp.startY);
-                this._end = new Point(temp.endX, temp.endY);
-                this.clientNumber = temp.clientNumber;
+                this._start = new Point(move.startX, move.startY);
+                this._end = new Point(move.endX, move.endY);
+                this.clientNumber = move.clientNumber;
 
                 if (_start != _end && _end != _lastEnd)
                 {
@@ -77,9 +77,8 @@ namespace NezBomber
                     if (_breadthSearchPath[1] == _nextTile)
                         _breadthSearchPath.Remove(_breadthSearchPath[0]);
             }
-            var position = new Vector2(NezBomber.players[clientNumber].anim.transform.localPosition.X, NezBomber.players[clientNumber].anim.transform.localPosition.Y);
+            var position = NezBomber.players[clientNumber].anim.transform.localPosition;
             Vector2 _destination = position;
-            var endConvert = new Vector2(_end.X, _end.Y);
 
             if (_breadthSearchPath != null)
             {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Security.Cryptography.X509Certificates;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Nez;
@@ -77,9 +76,8 @@ namespace NezBomber
             }
 
 
-            var playerPos = new Vector2(NezBomber.players[clientNumber].anim.transform.position.X, NezBomber.players[clientNumber].anim.transform.position.Y);
+            var playerPos = NezBomber.players[clientNumber].anim.transform.position;
             var initialPos = playerPos;
-            var endPos = new Vector2(_end.X, _end.Y);
 
 
 
