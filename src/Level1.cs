@@ -153,11 +153,10 @@ namespace NezBomber
 
                     if (_getBricks.collectables[i] != -1)
                     {
-                        int _collectable = _getBricks.collectables[i];
-                        NezBomber.collectableList.Add(new Collectable(_collectable, pos));
+                        NezBomber.collectableList.Add(new Collectable(_getBricks.collectables[i], pos));
                     }
 
-                    NezBomber.destructableBricks.Add(new Point(pos.X, pos.Y));
+                    NezBomber.destructableBricks.Add(pos);
                     var brickEntity = createEntity("brick" + _brickNumber);
                     _brickNumber++;
                     brickEntity.tag = NezBomber.tagBrick;
@@ -168,13 +167,13 @@ namespace NezBomber
 
             _spawn = _spawnLocations[_startLocations.spawns[_myNumber]];
 
-            var _playerEntity = createEntity("Player", new Vector2((float)_spawn.x + _tileMap.tileWidth / 2, (float)_spawn.y + _tileMap.tileHeight / 2));
+            var _playerEntity = createEntity("Player", new Vector2(_spawn.x + _tileMap.tileWidth / 2, _spawn.y + _tileMap.tileHeight / 2));
             _playerEntity.addComponent(new Pathfinder(_tileMap, _myNumber));
             _playerEntity.addComponent(new Nez.BoxCollider(_tileMap.tileWidth, _tileMap.tileHeight));
 
             NezBomber.players[_myNumber].anim = _playerEntity.addComponent(new Sprite<Actor>(_localPlayer_Down_Subtextures[0]));
             NezBomber.players[_myNumber].anim.renderLayer = -1;
-            LoadActorAnimations load = new LoadActorAnimations(NezBomber.players[_myNumber].anim, _localPlayer_Down_Subtextures, _localPlayer_Up_Subtextures, _localPlayer_Side_Subtextures);
+            new LoadActorAnimations(NezBomber.players[_myNumber].anim, _localPlayer_Down_Subtextures, _localPlayer_Up_Subtextures, _localPlayer_Side_Subtextures);
 
             for (var i = 0; i < _numberOfPlayers; i++)
             {
@@ -182,7 +181,7 @@ namespace NezBomber
                 {
                     _spawnChallenger = _spawnLocations[_startLocations.spawns[i]];            
 
-                    var _challengerEntity = createEntity("Challenger" + i, new Vector2((float)_spawnChallenger.x + _tileMap.tileWidth / 2, (float)_spawnChallenger.y + _tileMap.tileHeight / 2));
+                    var _challengerEntity = createEntity("Challenger" + i, new Vector2(_spawnChallenger.x + _tileMap.tileWidth / 2, _spawnChallenger.y + _tileMap.tileHeight / 2));
                     _challengerEntity.addComponent(new PathfindOpponent(_tileMap, i));
                     _challengerEntity.addComponent(new Nez.BoxCollider(_tileMap.tileWidth, _tileMap.tileHeight));
 
@@ -233,7 +232,7 @@ namespace NezBomber
                             _newBomb.tag = NezBomber.tagBomb;
                             _bomb_Animation = _newBomb.addComponent(new Sprite<BombState>(_bomb_SubTextures[0]));
                             _bomb_Animation.renderLayer = 0;
-                            LoadBombAnimations load = new LoadBombAnimations(_bomb_Animation, _bomb_SubTextures);
+                            new LoadBombAnimations(_bomb_Animation, _bomb_SubTextures);
 
                             _bomb_Animation.play(BombState.Ticking);
 
@@ -299,9 +298,9 @@ namespace NezBomber
                     for (var i = 0; i < NezBomber.collectables.Count; i++)
                     {
                         Ticker collected = NezBomber.collectables[i];
-                        Point posA = _tileMap.worldToTilePosition(collected.position);
-                        Point posB = _tileMap.worldToTilePosition(NezBomber.players[_myNumber].anim.transform.position);
-                        if (posA == posB)
+                        Point pos = _tileMap.worldToTilePosition(collected.position);
+                        Point playerPos = _tileMap.worldToTilePosition(NezBomber.players[_myNumber].anim.transform.position);
+                        if (pos == playerPos)
                         {
                             if (collected is CollectableMoreSpeed && NezBomber.players[_myNumber].moveSpeed < NezBomber.players[_myNumber].maxMoveSpeed)
                             { NezBomber.players[_myNumber].moveSpeed = NezBomber.players[_myNumber].moveSpeed + 40; }
@@ -322,7 +321,7 @@ namespace NezBomber
                                 NezBomber.players[_myNumber].firePower = 2;
                             }
 
-                            else if (collected is CollectableMoreFire && NezBomber.players[_myNumber].firePower < 5)
+                            else if (collected is CollectableMoreFire && NezBomber.players[_myNumber].firePower < NezBomber.players[_myNumber].maxFirePower)
                             { NezBomber.players[_myNumber].firePower++; }
 
                             else if (collected is CollectableLessFire && NezBomber.players[_myNumber].firePower > 1)
@@ -341,7 +340,7 @@ namespace NezBomber
                             instance.Volume = instance.Volume - 0.8f;
                             instance.Play();
 
-                            RemoveCollectable remCol = new RemoveCollectable(posA, NezBomber.clientSetup.clientNumber, NezBomber.players[_myNumber].bombs, NezBomber.players[_myNumber].moveSpeed, NezBomber.players[_myNumber].firePower);
+                            RemoveCollectable remCol = new RemoveCollectable(pos, NezBomber.clientSetup.clientNumber, NezBomber.players[_myNumber].bombs, NezBomber.players[_myNumber].moveSpeed, NezBomber.players[_myNumber].firePower);
                             NezBomber.bfmt.Serialize(NezBomber.stream, remCol);
 
                             break;
@@ -375,7 +374,6 @@ namespace NezBomber
                                 _sendingBomb = new Bomb(playerDiscretePos, NezBomber.clientSetup.clientNumber);
                                 NezBomber.bfmt.Serialize(NezBomber.stream, _sendingBomb);
 
-                                playerDiscretePos = new Point(_sendingBomb.x, _sendingBomb.y);
                                 NezBomber.bombList.Add(new Bomb(playerDiscretePos, NezBomber.clientSetup.clientNumber));
 
                                 _newBomb.tag = NezBomber.tagBomb;
@@ -386,7 +384,7 @@ namespace NezBomber
 
                                 _bomb_Animation = _newBomb.addComponent(new Sprite<BombState>(_bomb_SubTextures[0]));
                                 _bomb_Animation.renderLayer = 0;
-                                LoadBombAnimations load = new LoadBombAnimations(_bomb_Animation, _bomb_SubTextures);
+                                new LoadBombAnimations(_bomb_Animation, _bomb_SubTextures);
 
                                 _bomb_Animation.play(BombState.Ticking);
                             }
