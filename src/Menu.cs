@@ -35,8 +35,6 @@ namespace NezBomber
             table.defaults().setPadTop(10).setMinWidth(170).setMinHeight(30);
             table.setFillParent(true).center();
 
-            var style = "style";
-            var input = TextFieldStyle.create(Color.Yellow, Color.White, Color.Turquoise, Color.Black);
             var inputYellow = new TextFieldStyle(Graphics.instance.bitmapFont, Color.White, new PrimitiveDrawable(Color.Black), new PrimitiveDrawable(Color.Orange), new PrimitiveDrawable(Color.Red));
 
 

@@ -117,10 +117,5 @@ namespace Nez.UI
         public TextFieldStyle(BitmapFont font, Color fontColor, IDrawable cursor, IDrawable selection, IDrawable background)
         {
         }
-
-        public static TextFieldStyle create(Color fontColor, Color cursorColor, Color selectionColor, Color backgroundColor)
-        {
-            return new TextFieldStyle(null, fontColor, null, null, null);
-        }
     }
 }
