@@ -77,7 +77,7 @@ namespace NezBomber
 
 
             var playerPos = NezBomber.players[clientNumber].anim.transform.position;
-            var initialPos = playerPos;
+            var destination = playerPos;
 
 
 
@@ -101,20 +101,20 @@ namespace NezBomber
                     }
                     else if (Vector2.Distance(playerPos, tilePos) != 0f)
                     {
-                        initialPos = tilePos;
+                        destination = tilePos;
                         _nextTile = _breadthSearchPath[i];
                         break;
                     }
                 }
             }
 
-            if (initialPos != playerPos)
+            if (destination != playerPos)
             {
-                var direction = initialPos - playerPos;
+                var direction = destination - playerPos;
                 direction.Normalize();
 
                 var currentTilePos = _tileMap.worldToTilePosition(playerPos);
-                var nextTilePos = _tileMap.worldToTilePosition(initialPos);
+                var nextTilePos = _tileMap.worldToTilePosition(destination);
                 var tilePosDiff = currentTilePos - nextTilePos;
 
 
